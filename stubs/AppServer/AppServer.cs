@@ -69,12 +69,12 @@ namespace AppServer
             return "\"" + name.Replace("\"", "\"\"") + "\"";
         }
 
-        static string[] Columns(string table)
+        static object[] Columns(string table)
         {
             lock (db)
                 using (SqliteDataReader reader = new SqliteCommand("SELECT * FROM " + Table(table), db).ExecuteReader())
                 {
-                    string[] names = new string[reader.FieldCount];
+                    object[] names = new object[reader.FieldCount];
                     for (int i = 0; i < names.Length; i++) names[i] = reader.GetName(i);
                     return names;
                 }
@@ -147,7 +147,7 @@ namespace AppServer
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
-            object[] rows = Query("SELECT * FROM " + Table(ProviderName) + " WHERE " + Table(Columns(ProviderName)[0]) + " = @p1", Row, 1);
+            object[] rows = Query("SELECT * FROM " + Table(ProviderName) + " WHERE " + Table((string)Columns(ProviderName)[0]) + " = @p1", Row, 1);
             return rows.Length > 0 ? rows[0] : null;
         }
 
