@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using AppServer;
-using ServiceClient;
 using Xunit;
 
 namespace ServiceClient.Tests
