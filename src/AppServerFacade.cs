@@ -80,7 +80,8 @@ namespace ServiceClient
         #region WCF OBJECT IMPLEMENTATION
 
         /// <summary>
-        /// Retries once after a communication or timeout error.
+        /// Retries once after a communication error. A timeout reports the idle text, since the
+        /// server may already have applied the delta.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors,out int ErrorCount, ref object OwnerData)
         {
@@ -108,10 +109,7 @@ namespace ServiceClient
                 }
                 catch (TimeoutException ex)
                 {
-                    InicializaServer();
-                    vaReturnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                    if (vaReturnValue == null) return DBNull.Value;
-                    return vaReturnValue;
+                    throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
                 }
                 catch (Exception ex)
                 {
@@ -473,7 +471,8 @@ namespace ServiceClient
 
 
         /// <summary>
-        /// Retries once after a communication or timeout error, using the same input cast again.
+        /// Retries once after a communication error, using the same input cast again. A timeout
+        /// reports the idle text, since the server may already have run the statement.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out Object pDataOUT, out string pStError)
         {
@@ -501,12 +500,7 @@ namespace ServiceClient
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                object[] vaData = (Object[])pDataIN;
-                object[] vaDataOut;
-                int vaReturnValue = com.EjecutarSQL(vaData, out vaDataOut, out pStError);
-                pDataOUT = vaDataOut;
-                return vaReturnValue;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
