@@ -54,8 +54,7 @@ namespace ServiceClient
         /// </summary>
         private void InicializaServer()
         {
-            // Replaces the channel field without closing the previous channel. The old faulted
-            // channel is simply dropped.
+            // Set_Appserver aborts the previous channel before it replaces the channel field.
             Set_Appserver(g_valueA, g_valueB);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -75,6 +74,7 @@ namespace ServiceClient
             g_valueB = valueB;
             // Calling this again discards the current session. The session contract requires this,
             // so the server loses any state tied to the previous channel.
+            if (com != null) ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<ServiceClient.ServiceReference.IAppServerService>(valueA, valueB).Channel;
         }
         #region WCF OBJECT IMPLEMENTATION
@@ -323,13 +323,13 @@ namespace ServiceClient
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -522,7 +522,7 @@ namespace ServiceClient
 
         /// <summary>
         /// A faulted channel must be aborted, because Close on it throws. Otherwise the channel is
-        /// closed gracefully, which ends the required session.
+        /// closed gracefully, which ends the required session, and aborted if Close fails.
         /// </summary>
         public void Dispose()
         {
@@ -534,7 +534,9 @@ namespace ServiceClient
                     channel.Abort();
                     return;
                 }
-                channel.Close();
+                try { channel.Close(); }
+                catch (CommunicationException) { channel.Abort(); }
+                catch (TimeoutException) { channel.Abort(); }
             }
         }
 
