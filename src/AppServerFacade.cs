@@ -35,10 +35,10 @@ namespace ServiceClient
         /// </summary>
         object g_data_in, g_data_out;
         /// <summary>
-        /// g_valueA and g_valueB keep the connection arguments so that a reconnect targets the same
+        /// g_host and g_port keep the connection arguments so that a reconnect targets the same
         /// endpoint.
         /// </summary>
-        string g_Txterror,g_valueA,g_valueB;
+        string g_Txterror,g_host,g_port;
 
         public AppServerFacade()
         {
@@ -55,7 +55,7 @@ namespace ServiceClient
         private void InicializaServer()
         {
             // Set_Appserver aborts the previous channel before it replaces the channel field.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                  throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -68,14 +68,14 @@ namespace ServiceClient
         /// Stores the arguments before creating the channel so that a later reconnect can reuse
         /// them.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // Calling this again discards the current session. The session contract requires this,
             // so the server loses any state tied to the previous channel.
             if (com != null) ((IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<ServiceClient.ServiceReference.IAppServerService>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceClient.ServiceReference.IAppServerService>(host, port).Channel;
         }
         #region WCF OBJECT IMPLEMENTATION
 

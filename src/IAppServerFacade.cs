@@ -13,7 +13,7 @@ namespace ServiceClient
         /// <summary>
         /// Must be called first. It creates the channel used by every other member.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
 
