@@ -309,9 +309,8 @@ namespace ServiceClient
             try
             {
                 g_data_in = p_data_in;
-                object[] dataIn = (object[])p_data_in;
                 object[] dataOut;
-                int vaReturnValue = com.ProgramLogin(dataIn, out dataOut, out p_txtError);
+                int vaReturnValue = com.ProgramLogin((object[])p_data_in, out dataOut, out p_txtError);
                 p_data_out = dataOut;
                 return vaReturnValue;
             }
@@ -417,11 +416,9 @@ namespace ServiceClient
 
             try
             {
-                object[] vaData = (Object[])pArrPrograma;
                 object[] vaRetorno;
-                com.BuscarPathProgramaArreglo(vaData,  pStParams,  pStTipUsua,  pStCodUsua, out  vaRetorno);
+                com.BuscarPathProgramaArreglo((Object[])pArrPrograma,  pStParams,  pStTipUsua,  pStCodUsua, out  vaRetorno);
                 pDataOUT = vaRetorno;
-                return;
             }
             catch (System.ServiceModel.FaultException ex)
             { throw new System.Runtime.InteropServices.COMException(ex.Message); }
@@ -438,9 +435,7 @@ namespace ServiceClient
         {
             try
             {
-                object[] vaData = (Object[])pDataIN;
-                Int32 vaRetorno = com.GenerarRMT(vaData);
-                return vaRetorno;
+                return com.GenerarRMT((Object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             { throw new System.Runtime.InteropServices.COMException(ex.Message); }
@@ -455,9 +450,7 @@ namespace ServiceClient
         {
             try
             {
-                object[] vaData = (Object[])pDataIN;
-                com.AsignaEmpresa(vaData);
-                return;
+                com.AsignaEmpresa((Object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             { throw new System.Runtime.InteropServices.COMException(ex.Message); }
@@ -478,9 +471,8 @@ namespace ServiceClient
         {
             try
             {
-                object[] vaData = (Object[])pDataIN;
                 object[] vaDataOut;
-                int vaReturnValue = com.EjecutarSQL(vaData, out vaDataOut, out pStError);
+                int vaReturnValue = com.EjecutarSQL((Object[])pDataIN, out vaDataOut, out pStError);
                 pDataOUT = vaDataOut;
                 return vaReturnValue;
             }
@@ -492,9 +484,8 @@ namespace ServiceClient
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                object[] vaData = (Object[])pDataIN;
                 object[] vaDataOut;
-                int vaReturnValue = com.EjecutarSQL(vaData, out vaDataOut, out pStError);
+                int vaReturnValue = com.EjecutarSQL((Object[])pDataIN, out vaDataOut, out pStError);
                 pDataOUT = vaDataOut;
                 return vaReturnValue;
             }
