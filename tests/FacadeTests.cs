@@ -7,8 +7,8 @@ using Xunit;
 namespace ServiceClient.Tests
 {
     /// <summary>
-    /// The jobs, each through AppServerFacade as its COM caller uses it, against the stand-in
-    /// server hosted in this process.
+    /// The facade's calls, each made as its COM caller makes it, against the stand-in server
+    /// hosted in this process.
     /// </summary>
     public class FacadeTests : IDisposable
     {
@@ -54,9 +54,9 @@ namespace ServiceClient.Tests
         [Fact]
         public void EjecutarSqlRunsStatementsWithTheirValues()
         {
-            Sql("CREATE TABLE sql_job (id INTEGER, nombre TEXT)");
-            Sql("INSERT INTO sql_job VALUES (@p1, @p2), (@p3, @p4)", 1, "uno", 2, "dos");
-            object[] rows = Sql("SELECT nombre FROM sql_job WHERE id = @p1", 2);
+            Sql("CREATE TABLE sql_tabla (id INTEGER, nombre TEXT)");
+            Sql("INSERT INTO sql_tabla VALUES (@p1, @p2), (@p3, @p4)", 1, "uno", 2, "dos");
+            object[] rows = Sql("SELECT nombre FROM sql_tabla WHERE id = @p1", 2);
             Assert.Equal(new object[] { new object[] { "dos" } }, rows);
         }
 
@@ -64,26 +64,26 @@ namespace ServiceClient.Tests
         public void MidasProviderCallsReachTheProvidersTable()
         {
             object none = null, owner = null;
-            midas.AS_Execute("midas_job", "CREATE TABLE midas_job (id INTEGER, nombre TEXT)", ref none, ref owner);
+            midas.AS_Execute("midas_tabla", "CREATE TABLE midas_tabla (id INTEGER, nombre TEXT)", ref none, ref owner);
             int errors;
             object delta = new object[] { new object[] { 1L, "uno" }, new object[] { 2L, "dos" }, new object[] { 3L } };
-            Assert.Equal(DBNull.Value, midas.AS_ApplyUpdates("midas_job", delta, 0, out errors, ref owner));
+            Assert.Equal(DBNull.Value, midas.AS_ApplyUpdates("midas_tabla", delta, 0, out errors, ref owner));
             Assert.Equal(1, errors);
 
             int count;
             object parameters = DBNull.Value;
-            object rows = midas.AS_GetRecords("midas_job", 1, out count, 0, null, ref parameters, ref owner);
+            object rows = midas.AS_GetRecords("midas_tabla", 1, out count, 0, null, ref parameters, ref owner);
             Assert.Equal(new object[] { new object[] { 1L, "uno" } }, (object[])rows);
             Assert.Equal(1, count);
             Assert.Equal("", parameters);
             parameters = 2L;
-            rows = midas.AS_GetRecords("midas_job", -1, out count, 0, "SELECT nombre FROM midas_job WHERE id = @p1", ref parameters, ref owner);
+            rows = midas.AS_GetRecords("midas_tabla", -1, out count, 0, "SELECT nombre FROM midas_tabla WHERE id = @p1", ref parameters, ref owner);
             Assert.Equal(new object[] { new object[] { "dos" } }, (object[])rows);
 
-            Assert.Equal(new object[] { "id", "nombre" }, (object[])midas.AS_GetParams("midas_job", ref owner));
-            Assert.Equal(new object[] { 2L, "dos" }, (object[])midas.AS_RowRequest("midas_job", 2L, 0, ref owner));
-            Assert.Equal(new object[] { "a", 1 }, (object[])midas.AS_DataRequest("midas_job", new object[] { "a", 1 }));
-            Assert.Contains("midas_job", ((string)midas.AS_GetProviderNames()).Split(','));
+            Assert.Equal(new object[] { "id", "nombre" }, (object[])midas.AS_GetParams("midas_tabla", ref owner));
+            Assert.Equal(new object[] { 2L, "dos" }, (object[])midas.AS_RowRequest("midas_tabla", 2L, 0, ref owner));
+            Assert.Equal(new object[] { "a", 1 }, (object[])midas.AS_DataRequest("midas_tabla", new object[] { "a", 1 }));
+            Assert.Contains("midas_tabla", ((string)midas.AS_GetProviderNames()).Split(','));
         }
 
         [Fact]
